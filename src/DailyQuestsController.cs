@@ -858,10 +858,14 @@ public class DailyQuestsController : MonoBehaviour
     {
         if (AllCondition() == true)
         {
-            // Alternates tips: 1 shows a shop item and 0 shows a reward video. Each Show method
-            // advances curTipsID.
-            curTipsID %= 2;
-            if (curTipsID == 1)
+            // Rotates tips: 0 shows a reward video, 1 a shop item and 2 the quest guide. Each Show
+            // method advances curTipsID.
+            curTipsID %= 3;
+            if (curTipsID == 2)
+            {
+                ShowGuideTip();
+            }
+            else if (curTipsID == 1)
             {
                 ShowItem();
             }

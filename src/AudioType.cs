@@ -1,0 +1,4 @@
+public enum AudioType
+{
+    PICK_CASH
+}

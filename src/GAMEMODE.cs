@@ -1,0 +1,5 @@
+public enum GAMEMODE
+{
+    NORMAL,
+    NewGuide
+}

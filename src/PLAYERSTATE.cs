@@ -1,0 +1,7 @@
+public enum PLAYERSTATE
+{
+    NORMAL,
+    HANDGUN,
+    MACHINEGUN,
+    CAR
+}

@@ -1,0 +1,4 @@
+public enum PlayerAction2017
+{
+    Idle
+}

@@ -1,0 +1,6 @@
+public enum PlayerActionState
+{
+    NoWeaponState,
+    NoAimState,
+    InAimState
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>The marker over the head.</summary>
+public class ShowIconAndDistance : MonoBehaviour
+{
+    public GameObject icon;
+
+    public void ShowIcon()
+    {
+        icon.SetActive(true);
+    }
+
+    public void HideIcon()
+    {
+        icon.SetActive(false);
+    }
+}
