@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the example's scene on a PlayerPrefs file of the test's own and drives it as the
+/// example's input lines do.</summary>
+static class Game
+{
+    public static string Start(string prefs = null)
+    {
+        PlayerPrefs.FilePath = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+        SceneBuilder.Build();
+        EngineLoop.RunFrame();
+        return PlayerPrefs.FilePath;
+    }
+
+    /// <summary>Runs example input lines and returns what they printed.</summary>
+    public static string Input(params string[] lines)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            foreach (var line in lines) Program.Run(line.Split(' '));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most that many seconds.</summary>
+    public static bool Until(Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Time.deltaTime)
+        {
+            if (condition()) return true;
+            EngineLoop.RunFrame();
+        }
+        return condition();
+    }
+
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Split('/', 2);
+        var root = EngineLoop.Objects.First(o => o.name == parts[0] && o.transform.parent == null);
+        return parts.Length == 1 ? root : root.transform.Find(parts[1]).gameObject;
+    }
+
+    public static string Label(GameObject item, string child) => item.transform.Find(child).GetComponent<Text>().text;
+}
