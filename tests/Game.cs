@@ -11,29 +11,26 @@ using Xunit;
 /// example's input lines do.</summary>
 static class Game
 {
+    static StringWriter screen;
+
     public static string Start(string prefs = null)
     {
         PlayerPrefs.FilePath = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+        Console.SetOut(screen = new StringWriter());
         SceneBuilder.Build();
         EngineLoop.RunFrame();
         return PlayerPrefs.FilePath;
     }
 
+    /// <summary>All that was printed since the scene started.</summary>
+    public static string Screen => screen.ToString();
+
     /// <summary>Runs example input lines and returns what they printed.</summary>
     public static string Input(params string[] lines)
     {
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            foreach (var line in lines) Program.Run(line.Split(' '));
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
+        int from = screen.GetStringBuilder().Length;
+        foreach (var line in lines) Program.Run(line.Split(' '));
+        return Screen.Substring(from);
     }
 
     /// <summary>Runs frames until the condition holds, for at most that many seconds.</summary>

@@ -179,7 +179,10 @@ namespace UnityEngine
             if (target is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); return; }
             if (!(target is GameObject o) || o.destroyed) return;
             if (o.activeInHierarchy)
+            {
+                if (o.inScene) Screen("destroyed " + Path(o.transform));
                 foreach (var s in Below<MonoBehaviour>(o)) if (s.awoken && s.enabled) Message(s, "OnDisable");
+            }
             o.transform.SetParent(null);
             Walk(o, g => { g.destroyed = true; g.components.ForEach(k => k.destroyed = true); });
         }
