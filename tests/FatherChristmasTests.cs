@@ -7,6 +7,7 @@ public class FatherChristmasTests
     static GameObject Santa => Game.Find("FatherChristmas");
     static FatherChristmasAIController AI => Santa.GetComponent<FatherChristmasAIController>();
     static Animator SantaAnimator => AI.fatherChristmasAnimator;
+    static bool Bool(string name) => SantaAnimator.GetBool(Animator.StringToHash(name));
     static float Distance => (Santa.transform.position - GameObject.Find("Player").transform.position).magnitude;
 
     [Fact]
@@ -21,15 +22,15 @@ public class FatherChristmasTests
         PlayerController.instance.fireTarget = Santa.GetComponent<AIController>();
         Game.Input("wait 1");
         Assert.True(Santa.transform.Find("xingxing").gameObject.activeSelf);
-        Assert.True(SantaAnimator.GetBool("run"));
+        Assert.True(Bool("run"));
         Assert.InRange(Distance, 11.5f, 12.5f);
         Assert.Equal(1f, Santa.transform.forward.z, 0.01f);
 
-        Assert.True(Game.Until(() => SantaAnimator.GetBool("runstop"), 4.1f));
+        Assert.True(Game.Until(() => Bool("runstop"), 4.1f));
         float restingAt = Distance;
         Game.Input("wait 1.5");
         Assert.Equal(restingAt, Distance, 0.01f);
-        Assert.True(Game.Until(() => SantaAnimator.GetBool("run"), 0.6f));
+        Assert.True(Game.Until(() => Bool("run"), 0.6f));
         Game.Input("wait 1");
         Assert.True(Distance > restingAt + 3);
     }
@@ -40,12 +41,12 @@ public class FatherChristmasTests
         Game.Start();
         AI.PlayerFiredDistanceSQR = 50;
         Game.Input("send FatherChristmas PlayerFired", "wait 1");
-        Assert.False(SantaAnimator.GetBool("run"));
+        Assert.False(Bool("run"));
         Assert.Equal(8f, Distance, 0.01f);
 
         AI.PlayerFiredDistanceSQR = 100;
         Game.Input("send FatherChristmas PlayerFired", "wait 1");
-        Assert.True(SantaAnimator.GetBool("run"));
+        Assert.True(Bool("run"));
         Assert.True(Distance > 11);
     }
 
@@ -95,7 +96,7 @@ public class FatherChristmasTests
         Assert.True(SantaAnimator.GetCurrentAnimatorStateInfo(0).IsName("GetUpFromBack"));
         Assert.False(Santa.GetComponent<AIController_NavMesh>().agentEnabled);
         Assert.True(Game.Until(() => Santa.GetComponent<AIController_NavMesh>().agentEnabled, 1.3f));
-        Assert.True(SantaAnimator.GetBool("run"));
+        Assert.True(Bool("run"));
         Assert.True(Santa.GetComponent<CapsuleCollider>().enabled && Santa.GetComponent<RootMotion.FinalIK.FullBodyBipedIK>().enabled);
     }
 
@@ -125,7 +126,7 @@ public class FatherChristmasTests
         Assert.Contains("[effect] MoneyEffect(Clone) plays", shown);
         Assert.Contains("hidden FatherChristmas/Icon", shown);
         Assert.Equal(PlayerActionState.NoAimState, PlayerMovementCtl.Instance.CurPlayerState);
-        Assert.True(SantaAnimator.GetBool("dead"));
+        Assert.True(Bool("dead"));
         Assert.False(Game.Until(() => Santa == null, 3.4f));
         Assert.Contains("destroyed FatherChristmas", Game.Input("wait 0.2"));
     }

@@ -32,7 +32,6 @@ namespace UnityEngine
         public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
         public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => bools[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
         public void SetInteger(string name, int value) => integers[StringToHash(name)] = value;
         public int GetInteger(string name) => integers.TryGetValue(StringToHash(name), out var v) ? v : 0;
@@ -59,6 +58,6 @@ namespace UnityEngine
         }
 
         /// <summary>True for the full path ("Layer.Group.State") or the state's own name.</summary>
-        public bool IsName(string name) => fullName != "" && (fullName == name || fullName.Substring(fullName.LastIndexOf('.') + 1) == name);
+        public bool IsName(string name) => !string.IsNullOrEmpty(fullName) && (fullName == name || fullName.Substring(fullName.LastIndexOf('.') + 1) == name);
     }
 }

@@ -90,11 +90,10 @@ namespace UnityEngine
 
         static float Wrap(double radians) => Mathf.Repeat((float)(radians * Mathf.Rad2Deg), 360f);
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        /// <summary>Faces forward with the world's up as up.</summary>
+        public static Quaternion LookRotation(Vector3 forward)
         {
-            Vector3 f = forward.normalized, r = Vector3.Cross(up, f).normalized;
+            Vector3 f = forward.normalized, r = Vector3.Cross(Vector3.up, f).normalized;
             if (r.sqrMagnitude < 1e-6f) r = Vector3.Cross(new Vector3(0, 0, -1), f).normalized;
             Vector3 u = Vector3.Cross(f, r);
             float trace = r.x + u.y + f.z;

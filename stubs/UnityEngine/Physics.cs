@@ -17,11 +17,10 @@ namespace UnityEngine
         public Vector3 velocity;
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
         public RigidbodyConstraints constraints;
 
         /// <summary>A force over one fixed step, as Unity's default force mode.</summary>
-        public void AddForce(Vector3 force) => velocity += force * (Time.fixedDeltaTime / mass);
+        public void AddForce(Vector3 force) => velocity += force * Time.fixedDeltaTime;
 
         internal void Step(float dt)
         {
