@@ -536,6 +536,8 @@ public class DailyQuestsController : MonoBehaviour
         // Convert.ToDateTime.
         PlayerPrefs.SetString("lastTime", System.DateTime.Now.ToString());
         isAllDailyQuestsComplete = false;
+        // A fresh roll changes the targets, so the reward tiers are picked again.
+        InitRewardIndex();
         UpdateGuidePointsList();
         DeepCopy();
     }

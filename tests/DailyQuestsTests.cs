@@ -271,6 +271,7 @@ public class DailyQuestsTests
         Assert.Equal(4, Quests.DailyQuestInFoList.Take(8).Count(q => q.isEnable));
         Assert.All(Quests.DailyQuestInFoList, q => Assert.Equal(0, q.completeCount));
         Assert.Equal(0, PlayerPrefs.GetInt("completeCount0"));
+        Assert.All(Quests.DailyQuestInFoList.Take(8).Where(q => q.isEnable), q => Assert.Equal(q.MaxCompleteCount - 1, q.rewardID));
     }
 
     [Fact]
