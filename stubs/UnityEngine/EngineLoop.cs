@@ -31,7 +31,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var o in objects) { o.destroyed = true; o.components.ForEach(c => c.destroyed = true); }
-            objects.Clear(); scripts.Clear(); invokes.Clear(); routines.Clear(); destroys.Clear();
+            objects.Clear(); scripts.Clear(); invokes.Clear(); routines.Clear(); destroys.Clear(); Input.down.Clear(); Input.up.Clear();
             Time.time = 0f; fixedTime = 0; frame = 0; started = false;
         }
 

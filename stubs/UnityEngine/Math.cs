@@ -164,6 +164,5 @@ namespace UnityEngine
 
         /// <summary>The integer form leaves out max.</summary>
         public static int Range(int min, int max) => min < max ? random.Next(min, max) : min;
-        public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public Vector3 center;
         internal virtual Vector3 Extents => Vector3.zero;
     }
 
@@ -76,7 +75,7 @@ namespace UnityEngine
 
         static bool Hits(Ray ray, Collider c, float maxDistance)
         {
-            Vector3 mid = c.transform.position + c.center, e = c.Extents;
+            Vector3 mid = c.transform.position, e = c.Extents;
             float near = 0f, far = maxDistance;
             float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
             float[] lo = { mid.x - e.x, mid.y - e.y, mid.z - e.z }, hi = { mid.x + e.x, mid.y + e.y, mid.z + e.z };
