@@ -212,6 +212,14 @@ public class DailyQuestsTests
         Assert.True(carArrow.activeSelf);
         Assert.False(arrow.activeSelf);
 
+        PlayerMovementCtl.Instance.SetGetCarOnorOff(false);
+        Game.Input("wait 0.1");
+        PlayerController.instance.car.motorFlag = true;
+        PlayerMovementCtl.Instance.SetGetCarOnorOff(true);
+        Game.Input("wait 0.1");
+        Assert.True(arrow.activeSelf);
+        Assert.False(carArrow.activeSelf);
+
         GameObject.Find("Player").transform.position = target;
         Game.Input("wait 0.1");
         Assert.False(carArrow.activeSelf || Game.Find("Canvas/guidingTips").activeSelf);
