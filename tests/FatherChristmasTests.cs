@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -62,7 +61,7 @@ public class FatherChristmasTests
 
         Assert.True(Game.Until(() => Game.Screen.Contains("destroyed FatherChristmas"), 3.5f));
 
-        Assert.False(EngineLoop.Objects.Any(o => o.name == "FatherChristmas"));
+        Assert.DoesNotContain(EngineLoop.Objects, o => o.name == "FatherChristmas");
         Assert.DoesNotContain(aiController, NPCPoolController.instance.enableAIList);
         Assert.True(PlayerController.instance.fireTarget == null);
         Assert.Equal(PlayerActionState.NoAimState, PlayerMovementCtl.Instance.CurPlayerState);
