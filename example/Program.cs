@@ -5,8 +5,12 @@
 //   wait SECONDS            run the game that long
 //   send OBJECT METHOD [ARG] call that public method on the object's scripts, as SendMessage does;
 //                           ARG is a number, true/false, an enum value's name or an object's name
+//   look NAME               print an object (a name, or a path from a root object), its scripts'
+//                           public fields and its animator
+//   put NAME X Y Z [YAW]    set an object's world position and yaw, as input, animation or physics would
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -51,6 +55,19 @@ public static class Program
             Send(GameObject.Find(words[1]) ?? throw new ArgumentException("no object " + words[1]), words[2], words.Skip(3).ToArray());
             EngineLoop.RunFrame();
         }
+        else if (words[0] == "look" && words.Length == 2)
+        {
+            Look(Named(words[1]));
+            EngineLoop.RunFrame();
+        }
+        else if (words[0] == "put" && (words.Length == 5 || words.Length == 6))
+        {
+            Transform t = Named(words[1]).transform;
+            float[] v = words.Skip(2).Select(float.Parse).ToArray();
+            t.position = new Vector3(v[0], v[1], v[2]);
+            if (v.Length == 4) t.eulerAngles = new Vector3(t.eulerAngles.x, v[3], t.eulerAngles.z);
+            EngineLoop.RunFrame();
+        }
         else if (Enum.TryParse(words[0], out KeyCode key) && words.Length == 1)
         {
             EngineLoop.Press(key);
@@ -63,6 +80,27 @@ public static class Program
             Console.WriteLine("[host] unknown input: " + string.Join(" ", words));
             EngineLoop.RunFrame();
         }
+    }
+
+    /// <summary>The first object of the scene, shown or hidden, with that name or path.</summary>
+    static GameObject Named(string name) =>
+        EngineLoop.Objects.FirstOrDefault(o => o.name == name || EngineLoop.Path(o.transform) == name) ?? throw new ArgumentException("no object " + name);
+
+    /// <summary>Prints where the object is, its scripts' public fields of plain value and its animator.</summary>
+    static void Look(GameObject o)
+    {
+        Transform t = o.transform;
+        Console.WriteLine("[look] " + EngineLoop.Path(t) + " at " + t.position + ", turned " + t.eulerAngles + ", parent "
+            + (t.parent == null ? "none" : EngineLoop.Path(t.parent)) + (o.activeInHierarchy ? ", shown" : ", hidden"));
+        foreach (var script in o.GetComponents<MonoBehaviour>())
+            foreach (var f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.FieldType.IsPrimitive
+                || f.FieldType.IsEnum || f.FieldType == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
+            {
+                object value = f.GetValue(script);
+                Console.WriteLine("[look]   " + script.GetType().Name + "." + f.Name + " " + (value is UnityEngine.Object u && u != null ? u.name : value ?? "None"));
+            }
+        var animator = o.GetComponent<Animator>();
+        if (animator != null) foreach (string line in animator.Describe()) Console.WriteLine("[look]   Animator " + line);
     }
 
     /// <summary>Calls every public method of that name, on every script of the object, whose

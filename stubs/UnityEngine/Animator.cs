@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's Animator. No animation assets exist: parameters are kept by name
 // hash, and a layer changes state only through Play; a state's normalizedTime counts one per second
-// from Play.
+// from Play. The names given to StringToHash are kept, so that the host can show the parameters.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -13,12 +14,14 @@ namespace UnityEngine
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly Dictionary<int, float> weights = new Dictionary<int, float> { [0] = 1f };
         readonly Dictionary<int, (string name, float start)> states = new Dictionary<int, (string, float)>();
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
         /// <summary>FNV-1a over the name, so an id is the same on every run.</summary>
         public static int StringToHash(string name)
         {
             uint hash = 2166136261;
             foreach (char c in name) hash = (hash ^ c) * 16777619;
+            names[(int)hash] = name;
             return (int)hash;
         }
 
@@ -44,6 +47,16 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
             states.TryGetValue(layer, out var s) ? new AnimatorStateInfo(s.name, Time.time - s.start) : new AnimatorStateInfo("", 0f);
+
+        /// <summary>For the host: each parameter set so far by its name, then root motion, enabled,
+        /// and each layer's weight and the state played on it.</summary>
+        public IEnumerable<string> Describe() =>
+            floats.Select(p => names[p.Key] + " " + p.Value.ToString("F2"))
+                .Concat(integers.Select(p => names[p.Key] + " " + p.Value))
+                .Concat(bools.Select(p => names[p.Key] + " " + p.Value))
+                .Append("applyRootMotion " + applyRootMotion + ", enabled " + enabled)
+                .Concat(weights.Keys.Union(states.Keys).OrderBy(l => l).Select(l =>
+                    "layer " + l + ": weight " + GetLayerWeight(l).ToString("F2") + ", state " + (states.TryGetValue(l, out var s) ? s.name : "none")));
     }
 
     public struct AnimatorStateInfo

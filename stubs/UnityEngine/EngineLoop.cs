@@ -146,7 +146,7 @@ namespace UnityEngine
             foreach (var child in o.transform.children.ToList()) Walk(child.gameObject, action);
         }
 
-        internal static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        public static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
         internal static void Screen(string line) => Console.WriteLine("[screen] " + line);
 
