@@ -211,11 +211,14 @@ public class FatherChristmasAIController : MonoBehaviour
                             //同步人物位置和身体位置
                             SynchronousPosition();
                             // Damage is applied only after the ragdoll has settled, so a car hit
-                            // costs health once per tumble; at zero health the get-up is skipped
-                            // and the death branch below takes over.
+                            // costs health once per tumble; at zero health the get-up is skipped,
+                            // the animator comes back on and the death branch below takes over.
                             healthController.Damaged(hitDamage);
                             if (GetComponent<HealthController>().healthVal <= 0)
                             {
+                                isFaceRagdollToAnimation = false;
+                                isBackRagdollToAnimation = false;
+                                fatherChristmasAnimator.enabled = true;
                                 return;
                             }
                             else

@@ -97,6 +97,13 @@ public class FatherChristmasTests
         Assert.True(Game.Until(() => Santa.GetComponent<AIController_NavMesh>().agentEnabled, 1.3f));
         Assert.True(Bool("run"));
         Assert.True(Santa.GetComponent<CapsuleCollider>().enabled && Santa.GetComponent<RootMotion.FinalIK.FullBodyBipedIK>().enabled);
+
+        // A hit that takes the last of his health ends in the death animation, not the get-up.
+        Game.Input("send FatherChristmas HitByCar");
+        Assert.True(Game.Until(() => health.isDead, 2.2f));
+        Assert.True(Game.Until(() => Bool("dead"), 1.6f));
+        Assert.True(SantaAnimator.enabled);
+        Assert.DoesNotContain("back", Game.Input("wait 0.1"));
     }
 
     [Fact]
