@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -110,12 +111,12 @@ public class DailyQuestsController : MonoBehaviour
 
 
 
-        // The saved date defaults to yesterday, so a first run with nothing saved always counts as
-        // a new day and rolls fresh quests.
+        // The saved date defaults to yesterday, so a first run with nothing saved (or a date it
+        // can't read) always counts as a new day and rolls fresh quests.
         System.DateTime timenow = System.DateTime.Now;
         int nowTime = timenow.Day;
         //上次游戏时间
-        lastTime = Convert.ToDateTime(PlayerPrefs.GetString("lastTime", DateTime.Now.AddDays(-1).ToString()));
+        lastTime = DateTime.TryParse(PlayerPrefs.GetString("lastTime", ""), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime saved) ? saved : DateTime.Now.AddDays(-1);
         int lasttime = lastTime.Day;
         // The day-of-month and the full date are both compared, so any change of calendar date
         // (e.g. the 5th of one month against the 5th of the next) starts a new set of quests.
@@ -532,9 +533,9 @@ public class DailyQuestsController : MonoBehaviour
         DailyQuestList.Add(DailyQuestInFoList[num]);
         PlayerPrefs.SetInt("isEnable" + num, 1);
         PlayerPrefs.SetInt("MaxCompleteCount" + num, dailyQuestsCount);
-        // Saved with the default string format of DateTime, which Awake parses back with
-        // Convert.ToDateTime.
-        PlayerPrefs.SetString("lastTime", System.DateTime.Now.ToString());
+        // Saved in the invariant culture's format, which Awake parses back whatever the device's
+        // language or region is by then.
+        PlayerPrefs.SetString("lastTime", System.DateTime.Now.ToString(CultureInfo.InvariantCulture));
         isAllDailyQuestsComplete = false;
         // A fresh roll changes the targets, so the reward tiers are picked again.
         InitRewardIndex();

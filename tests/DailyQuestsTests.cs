@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,7 +15,7 @@ public class DailyQuestsTests
     static void SaveToday(params (int index, int max)[] quests)
     {
         PlayerPrefs.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".txt");
-        PlayerPrefs.SetString("lastTime", DateTime.Now.ToString());
+        PlayerPrefs.SetString("lastTime", DateTime.Now.ToString(CultureInfo.InvariantCulture));
         foreach (var (index, max) in quests.Append((8, 4)))
         {
             PlayerPrefs.SetInt("isEnable" + index, 1);
@@ -52,7 +53,11 @@ public class DailyQuestsTests
     [Fact]
     public void TheSameDayRestartsWithTheSavedQuestsProgressAndClaims()
     {
+        // The day is rolled under one region's calendar and read back under another's.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
         string prefs = Game.Start();
+        CultureInfo.CurrentCulture = culture;
         var rolled = Quests.DailyQuestInFoList.Take(8).Where(q => q.isEnable).Select(q => (int)q.type).ToList();
         for (int i = 0; i < Quests.DailyQuestInFoList[rolled[0]].MaxCompleteCount; i++) Quests.FinishQuests(rolled[0]);
         Game.Input("click QuestButton", "click ClaimButton");
@@ -301,7 +306,7 @@ public class DailyQuestsTests
         PlayerEXP.Instance.IsInTask = false;
         Assert.False(Game.Until(() => Game.Find("Canvas/VideoTip").activeSelf, 4f));
 
-        PlayerPrefs.SetString("lastTime", DateTime.Now.AddDays(-1).ToString());
+        PlayerPrefs.SetString("lastTime", DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
         Game.Start(prefs);
         Assert.Equal(0, Quests.DailyQuestInFoList[3].completeCount);
         Assert.False(Quests.DailyQuestInFoList[3].isGetReward);
