@@ -401,6 +401,7 @@ public class DailyQuestsController : MonoBehaviour
         isSearching = true;
         guidingTips.SetActive(false);
         dailyGuidePlayerArrow.SetActive(false);
+        dailyGuideCarArrow.SetActive(false);
         guideTips.SetActive(false);
         isGuding = false;
         dailyQuestWarningTimer = 0;
@@ -730,7 +731,7 @@ public class DailyQuestsController : MonoBehaviour
                         guideDelayTimer = 0;
                     }
                 }
-                else if (PlayerMovementCtl.Instance.animaCtl.GetComponent<Animator>().GetInteger("GetOnCar") >= 0)
+                else if (PlayerMovementCtl.Instance.animaCtl.GetComponent<Animator>().GetInteger("GetOnCar") <= 0)
                 {
                     isFirstShowGuide = false;
                     isInCar = false;
