@@ -419,12 +419,13 @@ public class PlayerMovementCtl : MonoBehaviour
                 return;
             }
             //平稳转圈圈的感觉
-            if (InputAngle > 1.0f)
+            if (Mathf.Abs(InputAngle) > 1.0f)
             {
-                // The lerp factor divides by deltaAnglenow, so a small difference gives a large
-                // step and a large one a small step. For example, with delta 20 and deltaTime 0.02
-                // the factor is 0.2. The result is always held to -10..10.
-                InputAngle = Mathf.Clamp(Mathf.Lerp(Instance.InputAngle, deltaAnglenow, Time.deltaTime * 200 / deltaAnglenow), -10f, 10f);}
+                // The lerp factor divides by the size of deltaAnglenow, so a small difference gives
+                // a large step and a large one a small step, for either turn direction. For example,
+                // with delta 20 or -20 and deltaTime 0.02 the factor is 0.2. The result is always
+                // held to -10..10.
+                InputAngle = Mathf.Clamp(Mathf.Lerp(Instance.InputAngle, deltaAnglenow, Time.deltaTime * 200 / Mathf.Abs(deltaAnglenow)), -10f, 10f);}
             else
             {
                 InputAngle = 0;
@@ -660,12 +661,13 @@ public class PlayerMovementCtl : MonoBehaviour
         }
         else if (BetweenValue(-22.5f, 22.5f, walkangle))
         {
-            // StopCoroutine gets a new enumerator instance here, so it does not stop an earlier
-            // run; overlapping runs can both write the parameter.
-            StopCoroutine(LerpWalkStartAngle());
-            StartCoroutine(LerpWalkStartAngle());
+            // The ease is stopped and started by name, so only one run writes the parameter, and
+            // a snapped angle below is not eased by an earlier run.
+            StopCoroutine("LerpWalkStartAngle");
+            StartCoroutine("LerpWalkStartAngle");
             return;
         }
+        StopCoroutine("LerpWalkStartAngle");
         WalkStartAngle = walkangle;
         animator2018.SetFloat(WalkStartAngle_p, WalkStartAngle);
     }
@@ -673,9 +675,9 @@ public class PlayerMovementCtl : MonoBehaviour
 
     IEnumerator LerpWalkStartAngle()
     {
-        // The loop only runs while the angle is above 0.1, so a negative start angle is set to 0
-        // at once. Each frame removes deltaTime*10 of what is left, about 17% at 60 fps.
-        while (WalkStartAngle > 0.1f)
+        // The loop runs while the angle is more than 0.1 from 0 on either side. Each frame removes
+        // deltaTime*10 of what is left, about 17% at 60 fps.
+        while (Mathf.Abs(WalkStartAngle) > 0.1f)
         {
             yield return null;
             WalkStartAngle = Mathf.Lerp(WalkStartAngle, 0, Time.deltaTime * 10f);
