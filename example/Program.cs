@@ -9,6 +9,7 @@
 //                           public fields and its animator
 //   put NAME X Y Z [YAW]    set an object's world position and yaw, as input, animation or physics would
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -41,7 +42,7 @@ public static class Program
     {
         if (words[0] == "wait" && words.Length == 2)
         {
-            EngineLoop.Run(float.Parse(words[1]));
+            EngineLoop.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
         }
         else if (words[0] == "click" && words.Length == 2)
         {
@@ -63,7 +64,7 @@ public static class Program
         else if (words[0] == "put" && (words.Length == 5 || words.Length == 6))
         {
             Transform t = Named(words[1]).transform;
-            float[] v = words.Skip(2).Select(float.Parse).ToArray();
+            float[] v = words.Skip(2).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
             t.position = new Vector3(v[0], v[1], v[2]);
             if (v.Length == 4) t.eulerAngles = new Vector3(t.eulerAngles.x, v[3], t.eulerAngles.z);
             EngineLoop.RunFrame();
