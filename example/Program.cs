@@ -84,7 +84,7 @@ public static class Program
     }
 
     /// <summary>The first object of the scene, shown or hidden, with that name or path.</summary>
-    static GameObject Named(string name) =>
+    public static GameObject Named(string name) =>
         EngineLoop.Objects.FirstOrDefault(o => o.name == name || EngineLoop.Path(o.transform) == name) ?? throw new ArgumentException("no object " + name);
 
     /// <summary>Prints where the object is, its scripts' public fields of plain value and its animator.</summary>

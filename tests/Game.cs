@@ -44,12 +44,7 @@ static class Game
         return condition();
     }
 
-    public static GameObject Find(string path)
-    {
-        string[] parts = path.Split('/', 2);
-        var root = EngineLoop.Objects.First(o => o.name == parts[0] && o.transform.parent == null);
-        return parts.Length == 1 ? root : root.transform.Find(parts[1]).gameObject;
-    }
+    public static GameObject Find(string path) => Program.Named(path);
 
     public static string Label(GameObject item, string child) => item.transform.Find(child).GetComponent<Text>().text;
 }
