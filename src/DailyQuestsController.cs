@@ -88,7 +88,7 @@ public class DailyQuestsController : MonoBehaviour
     public float dailyQuestWarningCD = 3;//每日任务警告间隔
     public float dailyQuestWarningMinDistanceSQR = 20;//每日任务警告离开最小距离
 
-    private System.DateTime lastTime;                                         //任务上次完成时间
+    private DateTime lastTime;                                                //任务上次完成时间
 
     private int curTipsID;
     private int itemID;
@@ -113,14 +113,14 @@ public class DailyQuestsController : MonoBehaviour
 
         // The saved date defaults to yesterday, so a first run with nothing saved (or a date it
         // can't read) always counts as a new day and rolls fresh quests.
-        System.DateTime timenow = System.DateTime.Now;
-        int nowTime = timenow.Day;
+        DateTime timenow = DateTime.Now;
+        int nowDay = timenow.Day;
         //上次游戏时间
         lastTime = DateTime.TryParse(PlayerPrefs.GetString("lastTime", ""), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime saved) ? saved : DateTime.Now.AddDays(-1);
-        int lasttime = lastTime.Day;
+        int lastDay = lastTime.Day;
         // The day-of-month and the full date are both compared, so any change of calendar date
         // (e.g. the 5th of one month against the 5th of the next) starts a new set of quests.
-        if (nowTime != lasttime || timenow.Date != lastTime.Date)
+        if (nowDay != lastDay || timenow.Date != lastTime.Date)
         {
             ResetCompleteTaskCount();
             isAllDailyQuestsComplete = false;
@@ -142,7 +142,7 @@ public class DailyQuestsController : MonoBehaviour
         InitRewardIndex();
         dailyQuestWarningTimer = 0;
         UpdateGuidePointsList();
-        // tempList is the working copy that GetClosedQuestPoint prunes; it is refilled here so
+        // tempList is the working copy that GetClosestQuestPoint prunes; it is refilled here so
         // pruning never empties guidePointsList.
         DeepCopy();
         InitDailyQuestsPanel();
@@ -180,10 +180,10 @@ public class DailyQuestsController : MonoBehaviour
     {
         for (int index = 0; index < DailyQuestInFoList.Count; index++)
         {
-            DailyQuestInFoList[index].isEnable = PlayerPrefs.GetInt("isEnable" + index, 0) == 1 ? true : false;
+            DailyQuestInFoList[index].isEnable = PlayerPrefs.GetInt("isEnable" + index, 0) == 1;
             DailyQuestInFoList[index].completeCount = PlayerPrefs.GetInt("completeCount" + index, 0);
             DailyQuestInFoList[index].MaxCompleteCount = PlayerPrefs.GetInt("MaxCompleteCount" + index, 0);
-            DailyQuestInFoList[index].isGetReward = PlayerPrefs.GetInt("isGetReward" + index, 0) == 1 ? true : false;
+            DailyQuestInFoList[index].isGetReward = PlayerPrefs.GetInt("isGetReward" + index, 0) == 1;
             if (DailyQuestInFoList[index].isEnable)
             {
                 DailyQuestList.Add(DailyQuestInFoList[index]);
@@ -305,8 +305,8 @@ public class DailyQuestsController : MonoBehaviour
     {
         for (int i = 0; i < DailyQuestList.Count; i++)
         {
-            // Picks which reward tier applies from the quest's target count. See GetLisIndexOrder.
-            DailyQuestList[i].rewardID = GetLisIndexOrder(DailyQuestList[i].RewardList.Count, DailyQuestList[i].MaxCompleteCount);
+            // Picks which reward tier applies from the quest's target count. See GetRewardIndex.
+            DailyQuestList[i].rewardID = GetRewardIndex(DailyQuestList[i].RewardList.Count, DailyQuestList[i].MaxCompleteCount);
         }
     }
 
@@ -426,9 +426,9 @@ public class DailyQuestsController : MonoBehaviour
     /// <summary>
     /// 获取最近的日常任务指引点
     /// </summary>
-	private Transform GetClosedQuestPoint()
+	private Transform GetClosestQuestPoint()
     {
-        Transform closedPoint = null;
+        Transform closestPoint = null;
 
         for (int i = 0; i < tempList.Count; i++)
         {
@@ -446,18 +446,18 @@ public class DailyQuestsController : MonoBehaviour
             return null;
         }
 
-        closedPoint = tempList[0];
+        closestPoint = tempList[0];
 
         for (int i = 0; i < tempList.Count; i++)
         {
             // Uses >=, so on equal distance the later point in the list wins.
-            if ((closedPoint.position - PlayerController.instance.transform.position).sqrMagnitude >= (tempList[i].position - PlayerController.instance.transform.position).sqrMagnitude)
+            if ((closestPoint.position - PlayerController.instance.transform.position).sqrMagnitude >= (tempList[i].position - PlayerController.instance.transform.position).sqrMagnitude)
             {
-                closedPoint = tempList[i];
+                closestPoint = tempList[i];
             }
         }
 
-        return closedPoint;
+        return closestPoint;
     }
 
     /// <summary>
@@ -505,7 +505,7 @@ public class DailyQuestsController : MonoBehaviour
         List<int> ListIndex = new List<int>();
         // Indices 0 to 7 are the candidate daily quests; index 8 is kept for the bonus.
         // dailyQuestsCount must not exceed 8, or Random.Range is called on an empty list.
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < (int)QUESTSTYPE.AllDailyComplete; i++)
         {
             ListIndex.Add(i);
         }
@@ -528,15 +528,15 @@ public class DailyQuestsController : MonoBehaviour
 
         // The bonus target equals the number of daily quests, and it is added last so it stays the
         // final entry of DailyQuestList.
-        int num = 8;
-        DailyQuestInFoList[num].isEnable = true;
-        DailyQuestInFoList[num].MaxCompleteCount = dailyQuestsCount;
-        DailyQuestList.Add(DailyQuestInFoList[num]);
-        PlayerPrefs.SetInt("isEnable" + num, 1);
-        PlayerPrefs.SetInt("MaxCompleteCount" + num, dailyQuestsCount);
+        int bonusIndex = (int)QUESTSTYPE.AllDailyComplete;
+        DailyQuestInFoList[bonusIndex].isEnable = true;
+        DailyQuestInFoList[bonusIndex].MaxCompleteCount = dailyQuestsCount;
+        DailyQuestList.Add(DailyQuestInFoList[bonusIndex]);
+        PlayerPrefs.SetInt("isEnable" + bonusIndex, 1);
+        PlayerPrefs.SetInt("MaxCompleteCount" + bonusIndex, dailyQuestsCount);
         // Saved in the invariant culture's format, which Awake parses back whatever the device's
         // language or region is by then.
-        PlayerPrefs.SetString("lastTime", System.DateTime.Now.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("lastTime", DateTime.Now.ToString(CultureInfo.InvariantCulture));
         isAllDailyQuestsComplete = false;
         // A fresh roll changes the targets, so the reward tiers are picked again.
         InitRewardIndex();
@@ -611,7 +611,7 @@ public class DailyQuestsController : MonoBehaviour
     /// maxCount-1 is used while it exists, and 0 when it does not. For example, 3 tiers with max 2
     /// give 1, and 2 tiers with max 3 give 0.
     /// </summary>
-    private int GetLisIndexOrder(int listCount, int maxCount)
+    private int GetRewardIndex(int listCount, int maxCount)
     {
         if (listCount == 1)
         {
@@ -635,16 +635,16 @@ public class DailyQuestsController : MonoBehaviour
     {
         // Math.Abs adds a reward configured as negative as a positive amount, so a claim never
         // reduces a balance.
-        GlobalInf.cash += System.Math.Abs(Info.RewardList[Info.rewardID].reward_Coin);
+        GlobalInf.cash += Math.Abs(Info.RewardList[Info.rewardID].reward_Coin);
 
         StoreDateController.SetCash();
-        GlobalInf.gold += System.Math.Abs(Info.RewardList[Info.rewardID].reward_Gold);
+        GlobalInf.gold += Math.Abs(Info.RewardList[Info.rewardID].reward_Gold);
         StoreDateController.SetGold();
 
-        GlobalInf.healthKitNum += System.Math.Abs(Info.RewardList[Info.rewardID].reward_healthkit);
+        GlobalInf.healthKitNum += Math.Abs(Info.RewardList[Info.rewardID].reward_healthkit);
         StoreDateController.SetHealthKitNum(GlobalInf.healthKitNum);
 
-        GlobalInf.toolKitNum += System.Math.Abs(Info.RewardList[Info.rewardID].reward_toolkit);
+        GlobalInf.toolKitNum += Math.Abs(Info.RewardList[Info.rewardID].reward_toolkit);
         StoreDateController.SetToolKitNum(GlobalInf.toolKitNum);
 
         GameUIController.instance.OnInitHealthKitNum();
@@ -860,7 +860,7 @@ public class DailyQuestsController : MonoBehaviour
 
     void ShowTips()
     {
-        if (AllCondition() == true)
+        if (AllCondition())
         {
             // Rotates tips: 0 shows a reward video, 1 a shop item and 2 the quest guide. Each Show
             // method advances curTipsID.
@@ -921,7 +921,7 @@ public class DailyQuestsController : MonoBehaviour
         if (!isAllDailyQuestsComplete && !isGuding && isSearching)
         {
             DeepCopy();
-            guideTarget = GetClosedQuestPoint();
+            guideTarget = GetClosestQuestPoint();
             if (guideTarget != null)
             {
                 SetDailyTaskTipsShow();
@@ -1066,11 +1066,11 @@ public class DailyQuestsController : MonoBehaviour
         }
 
         // Only four icon children exist, so the value is clamped to a child index from 0 to 3.
-        int temp = Mathf.Clamp((int)CurADtype, 0, 3);
-        ImageBG.GetChild(temp).gameObject.SetActive(true);
+        int iconIndex = Mathf.Clamp((int)CurADtype, 0, 3);
+        ImageBG.GetChild(iconIndex).gameObject.SetActive(true);
 
         // ShopTapID and itemID index the sprite pool directly, so both must lie inside it.
-        ImageBG.GetChild(temp).GetComponent<Image>().sprite = AllPool_person_car.Instance.TexPool[ShopTapID].Pool[itemID];
+        ImageBG.GetChild(iconIndex).GetComponent<Image>().sprite = AllPool_person_car.Instance.TexPool[ShopTapID].Pool[itemID];
 
         ItemShopTip.SetActive(true);
     }
