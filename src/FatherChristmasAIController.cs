@@ -34,7 +34,7 @@ public class FatherChristmasAIController : MonoBehaviour
     float dieTimer;
     public bool isflicker;
     float flickerTimer;
-    float isCloseMeshRenderTimer;
+    float flickerCycleTimer;
     Transform star;
 
     public int money;
@@ -63,7 +63,7 @@ public class FatherChristmasAIController : MonoBehaviour
         aIController_NavMesh = GetComponent<AIController_NavMesh>();
         healthController = GetComponent<HealthController>();
         pickLableController = GameUIController.instance.transform.parent.Find("GameUI/PickUP_tips").GetComponent<PickLabelController>();
-        NPCPoolController.instance.enableAIList.Add(GetComponent<AIController>());
+        NPCPoolController.instance.enableAIList.Add(aiController);
         fatherChristmasRagdoll = GetComponent<FatherChristmasRagdoll>();
         fatherChristmasRigidbody = GetComponent<Rigidbody>();
         capsuleCollider = GetComponent<CapsuleCollider>();
@@ -157,21 +157,21 @@ public class FatherChristmasAIController : MonoBehaviour
             if (flickerTimer < 3f)
             {
                 flickerTimer += Time.deltaTime;
-                isCloseMeshRenderTimer += Time.deltaTime;
+                flickerCycleTimer += Time.deltaTime;
 
-                if(isCloseMeshRenderTimer < 0.3f)
+                if(flickerCycleTimer < 0.3f)
                 {
                     fatherChristmasSkinnedMeshRender.enabled = true;
                     giftBagSkinnedMeshRenderer.enabled = true;
                 }
-                else if( 0.3f<isCloseMeshRenderTimer && isCloseMeshRenderTimer< 0.6f)
+                else if( 0.3f<flickerCycleTimer && flickerCycleTimer< 0.6f)
                 {
                     fatherChristmasSkinnedMeshRender.enabled = false;
                     giftBagSkinnedMeshRenderer.enabled = false;
                 }
-                else if (isCloseMeshRenderTimer > 0.6f)
+                else if (flickerCycleTimer > 0.6f)
                 {
-                    isCloseMeshRenderTimer = 0;
+                    flickerCycleTimer = 0;
                 }
             }
             else
@@ -214,7 +214,7 @@ public class FatherChristmasAIController : MonoBehaviour
                             // costs health once per tumble; at zero health the get-up is skipped,
                             // the animator comes back on and the death branch below takes over.
                             healthController.Damaged(hitDamage);
-                            if (GetComponent<HealthController>().healthVal <= 0)
+                            if (healthController.healthVal <= 0)
                             {
                                 isFaceRagdollToAnimation = false;
                                 isBackRagdollToAnimation = false;
@@ -313,12 +313,12 @@ public class FatherChristmasAIController : MonoBehaviour
             isFaceRagdollToAnimation = true;
             // This flag makes LateUpdate call the ragdoll get-up every frame until
             // SetGetUpAnimation clears it.
-            transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, body.transform.localEulerAngles.y + 90, transform.localEulerAngles.z);
+            transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, body.localEulerAngles.y + 90, transform.localEulerAngles.z);
         }
         else
         {
             isBackRagdollToAnimation = true;
-            transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, body.transform.localEulerAngles.y + 90, transform.localEulerAngles.z);
+            transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, body.localEulerAngles.y + 90, transform.localEulerAngles.z);
         }
         //复原父亲圣诞老人的父物体
         body.SetParent(bodyParent);
@@ -329,7 +329,7 @@ public class FatherChristmasAIController : MonoBehaviour
     {
         isEscape = true;
         //从追踪中移除
-        NPCPoolController.instance.enableAIList.Remove(GetComponent<AIController>());
+        NPCPoolController.instance.enableAIList.Remove(aiController);
         //玩家不再先随意瞄准这个东西
         PlayerController.instance.fireTarget = null;
         //摧毁对象
@@ -362,10 +362,10 @@ public class FatherChristmasAIController : MonoBehaviour
         pickLableController.Reset(ITEMTYPE.MONEY, money, transform.position);
         isKillSuccess = true;
         //隐藏头上的标识
-        GetComponent<ShowIconAndDistance>().HideIcon();
+        fatherChristmasShowIconAndDistance.HideIcon();
         // It is taken off the AI list and cleared as the fire target so the player stops aiming at
         // a corpse.
-        NPCPoolController.instance.enableAIList.Remove(GetComponent<AIController>());
+        NPCPoolController.instance.enableAIList.Remove(aiController);
         PlayerController.instance.fireTarget = null;
 
         //停止移动
