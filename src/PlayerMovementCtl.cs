@@ -203,7 +203,7 @@ public class PlayerMovementCtl : MonoBehaviour
 
         // Leaving aim keeps the gun drawn by setting the gun flag true. SetNoWeapon is the path
         // that clears it.
-        animaCtl.GetComponent<Animator>().SetBool(GUNshoot_p, true);
+        animator2018.SetBool(GUNshoot_p, true);
 
         //枪加载肩膀
         PlayerController.instance.handGunPos.parent = PlayerController.instance.handGunPos.parent.parent.Find("GunPos");
@@ -375,14 +375,14 @@ public class PlayerMovementCtl : MonoBehaviour
         if (Instance.GetShootState())
         {
             animator2018.SetFloat(DeltaAngle_p, 0);
-            speedDirection.gameObject.transform.rotation = PlayerController.instance.gameObject.transform.rotation;
+            speedDirection.rotation = PlayerController.instance.transform.rotation;
             return;
         }
 
         // deltaAnglenow is the signed angle from the body's facing to the input direction; its
         // sign decides which way the turn and the start-walk animation go.
-        deltaAnglenow = UnityAllTools.Angle(gameObject.transform.forward, speedDirection.forward);
-        AnimatorStateInfo currentBaseState = Instance.animator2018.GetCurrentAnimatorStateInfo(0);;
+        deltaAnglenow = UnityAllTools.Angle(transform.forward, speedDirection.forward);
+        AnimatorStateInfo currentBaseState = Instance.animator2018.GetCurrentAnimatorStateInfo(0);
 
         if (currentBaseState.IsName("Base Layer.No Weapon.Walking.Start Walking Blend Tree")||
            (currentBaseState.IsName("Base Layer.WeaponNotAim.Walking.Start Walking Blend Tree")))
@@ -458,7 +458,7 @@ public class PlayerMovementCtl : MonoBehaviour
                 // The body turns by 80% of the gap plus a tenth of the eased InputAngle (at most 1
                 // degree). It is then lerped with a 20x fixed-step factor. With delta 50 this aims
                 // 40 degrees ahead, and with a 0.02 step each call moves 40% of the way there.
-                newEuleTa = new Vector3(PlayerController.instance.transform.eulerAngles.x, PlayerController.instance.transform.eulerAngles.y + deltaAnglenow * 0.8f + (InputAngle) / 10.0f, PlayerController.instance.transform.eulerAngles.z);
+                newEuleTa = new Vector3(PlayerController.instance.transform.eulerAngles.x, PlayerController.instance.transform.eulerAngles.y + deltaAnglenow * 0.8f + InputAngle / 10.0f, PlayerController.instance.transform.eulerAngles.z);
                 // Lerping Euler angles as a Vector3 does not wrap at 360, so headings near 0/360
                 // can swing the long way.
                 PlayerController.instance.transform.eulerAngles = Vector3.Lerp(PlayerController.instance.transform.eulerAngles, newEuleTa, Time.fixedDeltaTime * 20f);
@@ -489,7 +489,7 @@ public class PlayerMovementCtl : MonoBehaviour
         // after 0.1 s, the camera is moved, and physics is restored 0.5 s later.
         ReSetOnCarAnim();
         animaCtl.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
-        GetComponent<Rigidbody>().GetComponent<Collider>().enabled = false;
+        GetComponent<Collider>().enabled = false;
         GetComponent<Rigidbody>().useGravity = false;
         moveTarget = pos;
         moveToTargetFlag = true;
@@ -545,8 +545,6 @@ public class PlayerMovementCtl : MonoBehaviour
     void UpdataCloseAnimator()
     {
         //动画闭合逻辑
-        AnimatorStateInfo currentBaseState = animator2018.GetCurrentAnimatorStateInfo(0); //LayerId -- 0
-        AnimatorStateInfo currentBaseState1 = animator2018.GetCurrentAnimatorStateInfo(1); //LayerId -- 1
         AnimatorStateInfo currentBaseState2 = animator2018.GetCurrentAnimatorStateInfo(2); //LayerId -- 2
         AnimatorStateInfo currentBaseState3 = animator2018.GetCurrentAnimatorStateInfo(3); //LayerId -- 3
 
@@ -729,12 +727,12 @@ public class PlayerMovementCtl : MonoBehaviour
     /// </summary>
     float GetDeltaAngle(GameObject go, GameObject goTarget)
     {
-        Vector3 ang1 = go.transform.rotation * Vector3.forward;
-        Vector3 ang2 = goTarget.transform.rotation * Vector3.forward;
+        Vector3 forward = go.transform.rotation * Vector3.forward;
+        Vector3 targetForward = goTarget.transform.rotation * Vector3.forward;
 
-        float _n1 = Mathf.Atan2(ang1.x, ang1.z) * Mathf.Rad2Deg;
-        float _n2 = Mathf.Atan2(ang2.x, ang2.z) * Mathf.Rad2Deg;
-        return Mathf.DeltaAngle(_n1, _n2);
+        float yaw = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
+        float targetYaw = Mathf.Atan2(targetForward.x, targetForward.z) * Mathf.Rad2Deg;
+        return Mathf.DeltaAngle(yaw, targetYaw);
     }
 
     //设置瞄准
@@ -749,49 +747,49 @@ public class PlayerMovementCtl : MonoBehaviour
         if (playerCtl.fireTarget != null)
         {
             Verangle = 0;
-            Vector3 NowPos = new Vector3(gameObject.transform.position.x, 0f, gameObject.transform.position.z);
-            Vector3 TargetPos = new Vector3(playerCtl.fireTarget.fireTarget.transform.position.x, 0f, playerCtl.fireTarget.fireTarget.transform.position.z);
+            Vector3 NowPos = new Vector3(transform.position.x, 0f, transform.position.z);
+            Vector3 TargetPos = new Vector3(playerCtl.fireTarget.fireTarget.position.x, 0f, playerCtl.fireTarget.fireTarget.position.z);
 
-            Horangle = UnityAllTools.Angle(gameObject.transform.forward, TargetPos - NowPos);
-            float tempValue = 0f;
+            Horangle = UnityAllTools.Angle(transform.forward, TargetPos - NowPos);
+            float yawStep = 0f;
             if (Horangle > 0f)
             {
-                tempValue = 0.8f;
+                yawStep = 0.8f;
             }
             else
             {
-                tempValue = -0.8f;
+                yawStep = -0.8f;
             }
             if (!anitorState.IsName("Walking Blend Tree"))
             {
                 if (Math.Abs(Horangle) > 20)
                 {
-                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, tempValue * 2f, 0f);
+                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, yawStep * 2f, 0f);
                 }
                 else if (Math.Abs(Horangle) > 10)
                 {
-                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, tempValue / 2f, 0f);
+                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, yawStep / 2f, 0f);
                 }
                 else if (Math.Abs(Horangle) > 3)
                 {
-                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, tempValue / 2f, 0f);
+                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, yawStep / 2f, 0f);
                 }
             }
             else
             {
                 if (Math.Abs(Horangle) > 20)
                 {
-                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, tempValue * 2f, 0f);
+                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, yawStep * 2f, 0f);
                 }
                 else if (Math.Abs(Horangle) > 10)
                 {
-                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, tempValue / 2f, 0f);
+                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, yawStep / 2f, 0f);
                 }
                 else if (Math.Abs(Horangle) > 3)
                 {
                     // While walking, the smallest step is halved again (0.2 instead of 0.4 degrees
                     // per call) to reduce jitter.
-                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, tempValue / 4f, 0f);
+                    PlayerController.instance.cam.target.transform.eulerAngles += new Vector3(0f, yawStep / 4f, 0f);
                 }
             }
             
@@ -802,13 +800,13 @@ public class PlayerMovementCtl : MonoBehaviour
                 float lw = Instance.animator2018.GetLayerWeight(1);
                 lw = Mathf.Lerp(lw, 1f, Time.deltaTime);
                 Instance.animator2018.SetLayerWeight(1, lw);
-                float temp1 = animator2018.GetFloat(VerAimAngle_p);
-                temp1 = Mathf.Lerp(temp1, Verangle, Time.deltaTime);
-                float temp2 = animator2018.GetFloat(HorAimAngle_p);
-                temp2 = Mathf.Lerp(temp2, Horangle, Time.deltaTime*5f);
+                float verAimAngle = animator2018.GetFloat(VerAimAngle_p);
+                verAimAngle = Mathf.Lerp(verAimAngle, Verangle, Time.deltaTime);
+                float horAimAngle = animator2018.GetFloat(HorAimAngle_p);
+                horAimAngle = Mathf.Lerp(horAimAngle, Horangle, Time.deltaTime*5f);
 
-                animator2018.SetFloat(VerAimAngle_p, temp1);
-                animator2018.SetFloat(HorAimAngle_p, temp2);
+                animator2018.SetFloat(VerAimAngle_p, verAimAngle);
+                animator2018.SetFloat(HorAimAngle_p, horAimAngle);
             }
             else
             {
